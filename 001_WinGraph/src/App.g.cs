@@ -18,7 +18,7 @@ namespace WinGraph {
     /// <summary>
     /// App
     /// </summary>
-    public class App : System.Windows.Application {
+    public partial class App : System.Windows.Application {
         
         /// <summary>
         /// ProductName

@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using WinGraphConnection;
 using System.Windows;
-using Mirelor;
 using System.Globalization;
 
 namespace WinGraph
@@ -76,7 +75,7 @@ namespace WinGraph
                 }
 
                 stream.Write(logRec.Timestamp.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture) + CS + logRec.Timestamp.ToString("HH:mm:ss", CultureInfo.InvariantCulture) + CS);
-                stream.Write(logRec.Temperature.ToString() + CS + logRec.Conductivity + CS);
+                stream.Write(logRec.Temperature.ToString() + CS + logRec.Volume + CS);
                 // The extra conductivity column is filled only during a wash.
                 stream.Write(cleanState ? logRec.Conductivity + CS : "");
 

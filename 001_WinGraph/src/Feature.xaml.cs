@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using CalraLor.NetworkProtocol;
+using static CalraLor.NetworkProtocol;
 using Microsoft.VisualBasic;
 using WinGraph.Properties;
 
@@ -80,12 +80,12 @@ namespace WinGraph
         {
             switch (result.request)
             {
-                case OpCode.SET_FEATURE_CODE:
+                case WinGraphConnection.NetworkRequest.REQUEST_FEATURE:
                     if (result.nack)
                         ErrorBox.Show(WinGraph.Properties.Resources.etFeatureCode);
                     LoadFeatures();
                     break;
-                case OpCode.DISABLE_FEATURE:
+                case WinGraphConnection.NetworkRequest.REQUEST_LOCK_FEATURE:
                     if (result.nack)
                         ErrorBox.Show(WinGraph.Properties.Resources.etFeatureDisable);
                     LoadFeatures();

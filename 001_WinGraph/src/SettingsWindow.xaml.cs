@@ -330,7 +330,7 @@ namespace WinGraph
         }
 
         private bool ResultHandler(WinGraphConnection.NetworkResult result) {
-            if (result.request == WinGraphConnection.ExportedFunctions.WGDLLSetParameters)
+            if (result.request == WinGraphConnection.NetworkRequest.REQUEST_SET_PARAMS)
             {
                 int[] newValues;
                 // The values read back from the tank are compared with those sent; any difference

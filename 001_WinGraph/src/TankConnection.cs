@@ -110,7 +110,7 @@ namespace WinGraph
         {
             switch (result.request)
             {
-                case WinGraphConnection.ExportedFunctions.WGDLLSendFirmware:
+                case WinGraphConnection.NetworkRequest.REQUEST_DOWNLOAD:
                     if (result.nack)
                     {
                         ErrorBox.Show(WinGraph.Properties.Resources.etBinary);
@@ -136,11 +136,11 @@ namespace WinGraph
             // handler and the progress window; true only at the end.
             switch (result.request)
             {
-                case WinGraphConnection.ExportedFunctions.WGDLLSendLoginHash:
+                case WinGraphConnection.NetworkRequest.REQUEST_OPEN:
                     connection.RequestVersionCheck();
                     return false;
 
-                case WinGraphConnection.ExportedFunctions.WGDLLRequestVersionCheck:
+                case WinGraphConnection.NetworkRequest.REQUEST_VERSION_CHECK:
                     if (result.nack)
                     {
                         ErrorBox.Show(WinGraph.Properties.Resources.etVersion);
@@ -152,7 +152,7 @@ namespace WinGraph
                     }
                     return false;
 
-                case WinGraphConnection.ExportedFunctions.WGDLLHashHandshake:
+                case WinGraphConnection.NetworkRequest.REQUEST_CONNECT:
                     if (result.nack)
                     {
                         ErrorBox.Show(WinGraph.Properties.Resources.etPassword);
@@ -164,7 +164,7 @@ namespace WinGraph
                     }
                     return false;
 
-                case WinGraphConnection.ExportedFunctions.WGDLLGetPing:
+                case WinGraphConnection.NetworkRequest.REQUEST_INFO:
                     WinGraphConnection.TankInfo info = connection.GetTankInfo();
                     // Seconds since the Unix epoch in UTC; the tank clock is set only when it is
                     // more than 120 s off, e.g. a tank 100 s off is left alone.
@@ -182,16 +182,16 @@ namespace WinGraph
                     }
                     return false;
 
-                case WinGraphConnection.ExportedFunctions.WGDLLSendUTC:
+                case WinGraphConnection.NetworkRequest.REQUEST_TIME_SYNC:
                     connection.RequestParameters();
                     return false;
 
-                case WinGraphConnection.ExportedFunctions.WGDLLGetParameters:
+                case WinGraphConnection.NetworkRequest.REQUEST_GET_PARAMS:
                     
                     ChangeStatus(true);
                     break;
 
-                case WinGraphConnection.ExportedFunctions.WGDLLRequestTanklog:
+                case WinGraphConnection.NetworkRequest.REQUEST_LOGS:
                     // The logs are fetched as numbers 1 and then 2; after the second, the request
                     // is done.
                     if (connection.GetLogCount() < 2)

@@ -40,6 +40,14 @@ namespace WinGraph
 		public const byte EVENT_WASH_CIP_OFF = 0xFE;
 		public const byte EVENT_NONE = 0xFF;
 		
+		public enum TankState : byte
+		{
+			Cool = STATE_COOL,
+			Stop = STATE_STOP,
+			Empty = STATE_EMPTY,
+			None = STATE_NONE
+		}
+		
 		#endregion
 		public const string TANKVAKT_CAT = "10";
 		private CalraLor.NominalValues nominalValues;

@@ -15,7 +15,7 @@ namespace WinGraph
             InitializeComponent();
 
             tcpHost.Text = Properties.Settings.Default.TcpHost;
-            tcpPort.Init(Properties.Settings.Default.TcpPort);
+            tcpPort.Init(Properties.Settings.Default.TcpPort, null);
             tcpRadio.Checked += RadioButton_Checked;
             usbRadio.Checked += RadioButton_Checked;
         }

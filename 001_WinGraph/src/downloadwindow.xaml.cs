@@ -13,7 +13,7 @@ namespace WinGraph
             InitializeComponent();
 
             // The week input starts at 0.
-            weekInput.Init(0);
+            weekInput.Init(0, null);
         }
 
         private void Connect_Click(object sender, RoutedEventArgs e)

@@ -68,7 +68,7 @@ namespace CalraLor
 					case "cm":
 						return WinGraph.Properties.Resources.utCentimeter;
 					case "ip":
-						return "ip";
+						return WinGraph.Properties.Resources.utIp;
 					case "ten_Percent":
 						return WinGraph.Properties.Resources.utTenPercent;
 					default:
