@@ -440,10 +440,13 @@ namespace WinGraph {
 				textAttribute.Value = node.FirstChild.Value;
 
 				//add attributes to the replacemen node  
-				replacement.Attributes.Append(nameAttribute);
+				if (node.Attributes.GetNamedItem("Name") != null)
+					replacement.Attributes.Append(nameAttribute);
 				replacement.Attributes.Append(textAttribute);
-				replacement.Attributes.Append(columnAttribute);
-				replacement.Attributes.Append(rowAttribute);
+				if (node.Attributes.GetNamedItem("Grid.Column") != null)
+					replacement.Attributes.Append(columnAttribute);
+				if (node.Attributes.GetNamedItem("Grid.Row") != null)
+					replacement.Attributes.Append(rowAttribute);
 
 				//now replace  
 				node.ParentNode.ReplaceChild(replacement, node);

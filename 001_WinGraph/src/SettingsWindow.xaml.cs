@@ -491,7 +491,7 @@ namespace WinGraph
                             currentConfig.GetConfigString((byte)i));
                     textWriter.WriteAttributeString(
                         "Value",
-                        properties[i].Value.ToString()
+                        Convert.ToInt32(properties[i].Value).ToString()
                     );
                     textWriter.WriteEndElement();
                 }

@@ -131,7 +131,7 @@ namespace TankController
                         new Thread(() => Serve(client)) { IsBackground = true }.Start();
                     }
                 }
-                catch (SocketException)
+                catch (Exception)
                 {
                     // Stop closed the listener.
                 }
@@ -146,120 +146,134 @@ namespace TankController
 
         private void Serve(TcpClient client)
         {
-            using (client)
+            try
             {
-                NetworkStream stream = client.GetStream();
-                Boolean loggedIn = false;
-                UInt32 imageSize = 0;
-                MemoryStream image = null;
-                Byte[] header = new Byte[NetworkProtocol.headersize];
-                while (ReadFully(stream, header))
+                Answer(client);
+            }
+            catch (Exception e)
+            {
+                // The program closed or dropped the link.
+                Console.WriteLine("connection ended: " + e.Message);
+            }
+            finally
+            {
+                client.Close();
+            }
+        }
+
+        private void Answer(TcpClient client)
+        {
+            NetworkStream stream = client.GetStream();
+            Boolean loggedIn = false;
+            UInt32 imageSize = 0;
+            MemoryStream image = null;
+            Byte[] header = new Byte[NetworkProtocol.headersize];
+            while (ReadFully(stream, header))
+            {
+                Byte[] payload = new Byte[header[2] | (header[3] << 8) | (header[4] << 16)];
+                if (!ReadFully(stream, payload))
                 {
-                    Byte[] payload = new Byte[header[2] | (header[3] << 8) | (header[4] << 16)];
-                    if (!ReadFully(stream, payload))
-                    {
-                        break;
-                    }
-                    NetworkProtocol.WinGraphPackets type = (NetworkProtocol.WinGraphPackets)header[0];
-                    Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + type + " (" + payload.Length + " bytes)");
-                    MemoryStream answer = new MemoryStream();
-                    BinaryWriter w = new BinaryWriter(answer, Encoding.UTF8);
-                    Boolean nack = false;
-
-                    if (!loggedIn && type != NetworkProtocol.WinGraphPackets.VERSION && type != NetworkProtocol.WinGraphPackets.LOGIN && type != NetworkProtocol.WinGraphPackets.PING)
-                    {
-                        nack = true;
-                    }
-                    else switch (type)
-                    {
-                        case NetworkProtocol.WinGraphPackets.VERSION:
-                            nack = header[1] != NetworkProtocol.version;
-                            w.Write(Encoding.UTF8.GetBytes(settings["version"]));
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.LOGIN:
-                            loggedIn = payload.SequenceEqual(Protocol.PasswordHash(settings["password"]));
-                            nack = !loggedIn;
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.MACHINEID:
-                            w.Write(settings["serialNumber"]);
-                            w.Write(settings["winMasterCode"]);
-                            w.Write(settings["featureId"]);
-                            w.Write(Clock);
-                            w.Write((UInt32)0);
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.TIME_SYNC:
-                            lock (this)
-                            {
-                                clockStart = BitConverter.ToUInt32(payload, 0);
-                                clockRun.Restart();
-                            }
-                            Console.WriteLine("  clock set to " + epoch.AddSeconds(clockStart).ToString("u"));
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.PARAMETERLIST:
-                            Int32[] received = new Int32[payload.Length / 4];
-                            Buffer.BlockCopy(payload, 0, received, 0, received.Length * 4);
-                            lock (this)
-                            {
-                                parameters = received;
-                            }
-                            goto case NetworkProtocol.WinGraphPackets.REQUEST_PARAMETER;
-
-                        case NetworkProtocol.WinGraphPackets.REQUEST_PARAMETER:
-                            lock (this)
-                            {
-                                Byte[] list = new Byte[parameters.Length * 4];
-                                Buffer.BlockCopy(parameters, 0, list, 0, list.Length);
-                                w.Write(list);
-                            }
-                            type = NetworkProtocol.WinGraphPackets.PARAMETERLIST;
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.REQUEST_LOG:
-                            type = WriteLog(w, (NetworkProtocol.WinGraphLogTypes)payload[0], BitConverter.ToUInt32(payload, 1));
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.BINARY:
-                            if (image == null)
-                            {
-                                imageSize = BitConverter.ToUInt32(payload, 0);
-                                image = new MemoryStream();
-                            }
-                            else
-                            {
-                                image.Write(payload, 0, payload.Length);
-                            }
-                            if (image.Length < imageSize)
-                            {
-                                continue;
-                            }
-                            Console.WriteLine("  firmware image of " + image.Length + " bytes");
-                            nack = imageSize == 0;
-                            image = null;
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.LOCKFEATURE:
-                        case NetworkProtocol.WinGraphPackets.UNLOCKFEATURE:
-                            // No code is accepted: the features mask stays 0.
-                            nack = true;
-                            w.Write((UInt32)0);
-                            break;
-
-                        case NetworkProtocol.WinGraphPackets.PING:
-                            type = NetworkProtocol.WinGraphPackets.PONG;
-                            break;
-
-                        default:
-                            nack = true;
-                            break;
-                    }
-                    Byte[] packet = Protocol.MakePacket(type, answer.ToArray());
-                    packet[0] |= nack ? Protocol.NACK : (Byte)0;
-                    stream.Write(packet, 0, packet.Length);
+                    break;
                 }
+                NetworkProtocol.WinGraphPackets type = (NetworkProtocol.WinGraphPackets)header[0];
+                Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + type + " (" + payload.Length + " bytes)");
+                MemoryStream answer = new MemoryStream();
+                BinaryWriter w = new BinaryWriter(answer, Encoding.UTF8);
+                Boolean nack = false;
+
+                if (!loggedIn && type != NetworkProtocol.WinGraphPackets.VERSION && type != NetworkProtocol.WinGraphPackets.LOGIN && type != NetworkProtocol.WinGraphPackets.PING)
+                {
+                    nack = true;
+                }
+                else switch (type)
+                {
+                    case NetworkProtocol.WinGraphPackets.VERSION:
+                        nack = header[1] != NetworkProtocol.version;
+                        w.Write(Encoding.UTF8.GetBytes(settings["version"]));
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.LOGIN:
+                        loggedIn = payload.SequenceEqual(Protocol.PasswordHash(settings["password"]));
+                        nack = !loggedIn;
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.MACHINEID:
+                        w.Write(settings["serialNumber"]);
+                        w.Write(settings["winMasterCode"]);
+                        w.Write(settings["featureId"]);
+                        w.Write(Clock);
+                        w.Write((UInt32)0);
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.TIME_SYNC:
+                        lock (this)
+                        {
+                            clockStart = BitConverter.ToUInt32(payload, 0);
+                            clockRun.Restart();
+                        }
+                        Console.WriteLine("  clock set to " + epoch.AddSeconds(clockStart).ToString("u"));
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.PARAMETERLIST:
+                        Int32[] received = new Int32[payload.Length / 4];
+                        Buffer.BlockCopy(payload, 0, received, 0, received.Length * 4);
+                        lock (this)
+                        {
+                            parameters = received;
+                        }
+                        goto case NetworkProtocol.WinGraphPackets.REQUEST_PARAMETER;
+
+                    case NetworkProtocol.WinGraphPackets.REQUEST_PARAMETER:
+                        lock (this)
+                        {
+                            Byte[] list = new Byte[parameters.Length * 4];
+                            Buffer.BlockCopy(parameters, 0, list, 0, list.Length);
+                            w.Write(list);
+                        }
+                        type = NetworkProtocol.WinGraphPackets.PARAMETERLIST;
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.REQUEST_LOG:
+                        type = WriteLog(w, (NetworkProtocol.WinGraphLogTypes)payload[0], BitConverter.ToUInt32(payload, 1));
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.BINARY:
+                        if (image == null)
+                        {
+                            imageSize = BitConverter.ToUInt32(payload, 0);
+                            image = new MemoryStream();
+                        }
+                        else
+                        {
+                            image.Write(payload, 0, payload.Length);
+                        }
+                        if (image.Length < imageSize)
+                        {
+                            continue;
+                        }
+                        Console.WriteLine("  firmware image of " + image.Length + " bytes");
+                        nack = imageSize == 0;
+                        image = null;
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.LOCKFEATURE:
+                    case NetworkProtocol.WinGraphPackets.UNLOCKFEATURE:
+                        // No code is accepted: the features mask stays 0.
+                        nack = true;
+                        w.Write((UInt32)0);
+                        break;
+
+                    case NetworkProtocol.WinGraphPackets.PING:
+                        type = NetworkProtocol.WinGraphPackets.PONG;
+                        break;
+
+                    default:
+                        nack = true;
+                        break;
+                }
+                Byte[] packet = Protocol.MakePacket(type, answer.ToArray());
+                packet[0] |= nack ? Protocol.NACK : (Byte)0;
+                stream.Write(packet, 0, packet.Length);
             }
         }
 
@@ -288,22 +302,15 @@ namespace TankController
 
         private static Boolean ReadFully(NetworkStream stream, Byte[] buffer)
         {
-            try
+            for (Int32 done = 0, n; done < buffer.Length; done += n)
             {
-                for (Int32 done = 0, n; done < buffer.Length; done += n)
+                n = stream.Read(buffer, done, buffer.Length - done);
+                if (n == 0)
                 {
-                    n = stream.Read(buffer, done, buffer.Length - done);
-                    if (n == 0)
-                    {
-                        return false;
-                    }
+                    return false;
                 }
-                return true;
             }
-            catch (IOException)
-            {
-                return false;
-            }
+            return true;
         }
     }
 }
