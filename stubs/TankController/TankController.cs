@@ -176,7 +176,10 @@ namespace TankController
                     break;
                 }
                 NetworkProtocol.WinGraphPackets type = (NetworkProtocol.WinGraphPackets)header[0];
-                Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + type + " (" + payload.Length + " bytes)");
+                if (type != NetworkProtocol.WinGraphPackets.BINARY || image == null)
+                {
+                    Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + type + " (" + payload.Length + " bytes)");
+                }
                 MemoryStream answer = new MemoryStream();
                 BinaryWriter w = new BinaryWriter(answer, Encoding.UTF8);
                 Boolean nack = false;

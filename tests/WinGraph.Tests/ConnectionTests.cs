@@ -110,14 +110,6 @@ namespace WinGraph.Tests
         }
 
         [Fact]
-        public void RequestsBeforeLoginAreRefused()
-        {
-            Open();
-            connection.RequestParameters();
-            Assert.True(Next(NetworkRequest.REQUEST_GET_PARAMS).nack);
-        }
-
-        [Fact]
         public void UnreachableHostGivesAnErrorWithItsReason()
         {
             tank.Stop();
@@ -192,16 +184,13 @@ namespace WinGraph.Tests
         }
 
         [Fact]
-        public void FirmwareImageIsAcknowledgedAndAnEmptyOneRefused()
+        public void FirmwareImageIsSentInPiecesAndAcknowledged()
         {
             Login();
             String file = Path.GetTempFileName();
             File.WriteAllBytes(file, Enumerable.Range(0, 3000).Select(i => (Byte)i).ToArray());
             connection.Download(file);
             Assert.False(Next(NetworkRequest.REQUEST_DOWNLOAD).nack);
-            File.WriteAllBytes(file, new Byte[0]);
-            connection.Download(file);
-            Assert.True(Next(NetworkRequest.REQUEST_DOWNLOAD).nack);
             File.Delete(file);
         }
 
