@@ -45,7 +45,7 @@ namespace WinGraphConnection
         /// <summary>
         /// Reads one whole packet; false when the link failed on the way.
         /// </summary>
-        public static Boolean ReadPacket(IConnectionInterface ifc, out Byte[] header, out Byte[] payload)
+        private static Boolean ReadPacket(IConnectionInterface ifc, out Byte[] header, out Byte[] payload)
         {
             header = new Byte[NetworkProtocol.headersize];
             payload = null;
@@ -78,7 +78,7 @@ namespace WinGraphConnection
             }
         }
 
-        public static DateTime ToDateTime(UInt32 unixTime)
+        private static DateTime ToDateTime(UInt32 unixTime)
         {
             return epoch.AddSeconds(unixTime).ToLocalTime();
         }
