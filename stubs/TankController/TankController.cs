@@ -170,7 +170,7 @@ namespace TankController
             Byte[] header = new Byte[NetworkProtocol.headersize];
             while (ReadFully(stream, header))
             {
-                Byte[] payload = new Byte[header[2] | (header[3] << 8) | (header[4] << 16)];
+                Byte[] payload = new Byte[Protocol.PayloadLength(header)];
                 if (!ReadFully(stream, payload))
                 {
                     break;

@@ -14,7 +14,7 @@ namespace WinGraph.Tests
     /// </summary>
     public class ConnectionTests : IDisposable
     {
-        public static readonly String DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+        private static readonly String DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
         private readonly TankStandIn tank = new TankStandIn(DataDir, new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc));
         private readonly Int32 port;
         private readonly BlockingCollection<NetworkResult> results = new BlockingCollection<NetworkResult>();

@@ -30,7 +30,7 @@ namespace WinGraph.Tests
         /// a stop and cooling again; alarm 11 set and cleared, alarm 13 left set, two power
         /// failures.
         /// </summary>
-        public static Tank SampleTank()
+        private static Tank SampleTank()
         {
             Tank tank = new Tank();
             tank.SerialNumber = "SN-1";

@@ -43,6 +43,14 @@ namespace WinGraphConnection
         }
 
         /// <summary>
+        /// The payload length that a header announces.
+        /// </summary>
+        public static Int32 PayloadLength(Byte[] header)
+        {
+            return header[2] | (header[3] << 8) | (header[4] << 16);
+        }
+
+        /// <summary>
         /// Reads one whole packet; false when the link failed on the way.
         /// </summary>
         private static Boolean ReadPacket(IConnectionInterface ifc, out Byte[] header, out Byte[] payload)
@@ -53,7 +61,7 @@ namespace WinGraphConnection
             {
                 return false;
             }
-            payload = new Byte[header[2] | (header[3] << 8) | (header[4] << 16)];
+            payload = new Byte[PayloadLength(header)];
             return ReadFully(ifc, payload);
         }
 
