@@ -181,11 +181,14 @@ namespace WinGraph
                     return result;
 
                 // Run time is regrouped into fixed blocks of BlockSize hours. Blocks start on the
-                // first run's day at the user's reference time of day.
+                // first run's day at the user's reference time of day, moved back by whole blocks
+                // until the first block holds the first run's start.
                 TimeSpan blockSpan = new TimeSpan(unitControl.BlockSize, 0, 0);
 
                 DateTime unitFrom = unitCollection[0].From;
                 DateTime blockFrom = new DateTime(unitFrom.Year, unitCollection[0].From.Month, unitCollection[0].From.Day, unitControl.refInput.Value.Hours, unitControl.refInput.Value.Minutes, 0);
+                while (blockFrom > unitFrom)
+                    blockFrom -= blockSpan;
 
                 int filterUnitCounter = 0;
                 UnitData filterData = new UnitData(blockFrom, blockFrom + blockSpan);

@@ -207,7 +207,8 @@ namespace WinGraph
             {
                 string fileName = folder + @"\" + farmerID + "_" + tankNO + "_" + sections[i] + "_" + tankvagtID + ".csv";
 
-                var stream = new StreamWriter(fileName);
+                // The file is closed even when writing a section throws.
+                using (var stream = new StreamWriter(fileName))
                 if (i == 0)
                 {
                     WriteWashPhaseAndFindWashEvents(stream, tank, out washLog);
@@ -220,8 +221,6 @@ namespace WinGraph
                 {
                     WriteParams(stream, tank);
                 }
-
-                stream.Close();
             }
 
             return true;

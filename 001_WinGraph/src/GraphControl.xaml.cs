@@ -599,10 +599,11 @@ namespace WinGraph {
 			if (printGraph) {
 				Image graphImage = new Image();
 				// The chart is a Windows Forms control, so it is rendered to a temporary bitmap
-				// file that WPF can load as an image.
+				// file that WPF loads whole as an image; the file is then deleted.
 				string tempFileName = Path.GetTempFileName();
 				this.myChart.SaveImage(tempFileName, System.Drawing.Imaging.ImageFormat.Bmp);
-				ImageSource graphImageSource = new BitmapImage(new Uri(tempFileName));
+				ImageSource graphImageSource = BitmapFrame.Create(new Uri(tempFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+				File.Delete(tempFileName);
 				graphImage.Source = graphImageSource;
 				BlockUIContainer graphContainer = new BlockUIContainer(graphImage);
 				document.Blocks.Add(graphContainer);

@@ -446,20 +446,31 @@ namespace WinGraph
                 XmlTextReader textReader = new XmlTextReader(importDialog.FileName);
                 // With no resolver, external resources named in the file are not fetched.
                 textReader.XmlResolver = null;
-                while (textReader.Read())
+                try
                 {
-                    // Only detect start elements.
-                    if (textReader.NodeType == XmlNodeType.Element)
+                    while (textReader.Read())
                     {
-                        if (textReader.Name == "WinMaster")
+                        // Only detect start elements.
+                        if (textReader.NodeType == XmlNodeType.Element)
                         {
-                            // The inner reader returns at the closing WinMaster tag and the outer
-                            // loop goes on, so every WinMaster element in the file is applied.
-                            XmlImportWinMaster(textReader);
+                            if (textReader.Name == "WinMaster")
+                            {
+                                // The inner reader returns at the closing WinMaster tag and the outer
+                                // loop goes on, so every WinMaster element in the file is applied.
+                                XmlImportWinMaster(textReader);
+                            }
                         }
                     }
                 }
-                textReader.Close();
+                catch (XmlException ex)
+                {
+                    // Values read before the fault stay applied.
+                    ErrorBox.Show(ex.Message);
+                }
+                finally
+                {
+                    textReader.Close();
+                }
             }
             // Set even when the dialog was cancelled.
             HasUnsavedChanges = true;

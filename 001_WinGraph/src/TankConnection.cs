@@ -311,7 +311,7 @@ namespace WinGraph
 
             if (!connection.Open(param, progressHandler))
             {
-                connection.Close();
+                CloseConnection();
             }
             else
             {
@@ -406,6 +406,9 @@ namespace WinGraph
         /// <param name="weeks">How many weeks back should be requested?</param>
         public void RequestTanklog(UInt32 weeks)
         {
+            if (!CheckConnection())
+                return;
+
             // Weeks are converted to days, e.g. 4 gives 28.
             this.days = weeks * 7;
             WinGraphConnection.TankInfo info = connection.GetTankInfo();

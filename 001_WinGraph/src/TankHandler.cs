@@ -75,6 +75,7 @@ namespace WinGraph
 			double prevVol = 0;
 			byte prevState = 1;
 			
+			using (fileReader)
 			while ((line = fileReader.ReadLine()) != null)
 			{
 				//Split into data items
@@ -82,8 +83,9 @@ namespace WinGraph
 				DateTime d;
 				double vol;
 				
-				//Read line with data
-				if (items.Length > 2 && DateTime.TryParseExact(items[0] + items[1], "dd/MM/yyyyHH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out d) && double.TryParse(items[2], NumberStyles.Any, CultureInfo.InvariantCulture, out vol))
+				//Read line with data; a line without its state column (9, or 10 after an alarm
+				//code) is skipped
+				if (items.Length > 8 && (items.Length > 9 || !items[4].StartsWith("E")) && DateTime.TryParseExact(items[0] + items[1], "dd/MM/yyyyHH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out d) && double.TryParse(items[2], NumberStyles.Any, CultureInfo.InvariantCulture, out vol))
 				{
 					//Get state from bottom card
 					byte state = 1;
@@ -130,8 +132,8 @@ namespace WinGraph
 							// E3 cleared, then E5 active.
 							tank.EventLog.Add(new WinGraphConnection.EventLogEntry(alarmDate, 0x00, (byte)( 0X7F & alarmCode)));
 						}
-						// If the text after "E" is not a byte, no new event is written and
-						// lastAlarm keeps its old value.
+						// If the text after "E" is not a byte, no new event is written and no
+						// alarm is left open.
 						if (byte.TryParse(items[4].Substring(1), out alarmCode))
 						{
 							lastAlarm = items[4];
@@ -139,6 +141,11 @@ namespace WinGraph
 							// WHConfig.IsAlarmActive. Clear events keep only the low 7 bits.
 							tank.EventLog.Add(new WinGraphConnection.EventLogEntry(d, 0x00, (byte)(0x80 | alarmCode)));
 							alarmDate = d;
+						}
+						else
+						{
+							alarmCode = INVALID_CODE;
+							lastAlarm = "";
 						}
 					}
 					else if (!items[4].StartsWith("E") && alarmCode != INVALID_CODE) //Alarm has been cleared

@@ -74,6 +74,7 @@ namespace WinGraph
 				
 			string line;
 			StreamReader fileReader = new StreamReader(filename);
+			using (fileReader)
 			while ((line = fileReader.ReadLine()) != null)
 			{
 				int delimiter = line.IndexOf('=');

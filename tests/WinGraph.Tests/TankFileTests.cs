@@ -142,10 +142,13 @@ namespace WinGraph.Tests
             File.WriteAllLines(oldFile, new[] {
                 "Date Time Temp",
                 "01/03/2026 08:00 4.5 a 1 b c d Cooling",
+                "01/03/2026 08:05 4.4 a E5 1 b c d", // no state column: skipped
                 "01/03/2026 08:10 4.2 a E5 1 b c d Cooling",
                 "01/03/2026 08:20 4.0 a E5 0 b c d Cooling",
                 "01/03/2026 08:30 6.0 a 0 b c d Cleaning" });
             Assert.True(TankHandler.Instance.ConvertOldWinGraphFile(oldFile, newFile));
+            // The old file is closed once converted.
+            new FileStream(oldFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             Tank tank = Tank.LoadTank(newFile);
 
             Assert.Equal(new byte[] { 0, 0, 0, 10, 2 }, tank.DishwashLog.Select(e => e.State));
