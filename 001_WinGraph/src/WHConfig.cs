@@ -73,8 +73,7 @@ namespace WinGraph
 			}
 				
 			string line;
-			StreamReader fileReader = new StreamReader(filename);
-			using (fileReader)
+			using (StreamReader fileReader = new StreamReader(filename))
 			while ((line = fileReader.ReadLine()) != null)
 			{
 				int delimiter = line.IndexOf('=');
