@@ -23,7 +23,7 @@ namespace WinGraph
             "Agitation", "Wash (CIP)", "Power failure" };
 
         /// <summary>
-        /// One row per wash-log record. Also collects wash start (0xFD) and stop (0xFE) markers in
+        /// One row per wash-log record. Also collects wash start and stop (EVENT_WASH_CIP_*) markers in
         /// time order for the event file. If the log ends during a wash, that wash gets no stop
         /// marker.
         /// </summary>
@@ -51,7 +51,7 @@ namespace WinGraph
 
                     maxTemp = double.MinValue;
                     maxCond = double.MinValue;
-                    events.Add(new KeyValuePair<DateTime, byte>(logRec.Timestamp, 0xFD));
+                    events.Add(new KeyValuePair<DateTime, byte>(logRec.Timestamp, WHConfig.EVENT_WASH_CIP_ON));
                     // The two empty fields skip both max columns, so TRUE lands in the Wash (CIP)
                     // column.
                     lastData = CS + CS + "TRUE";
@@ -66,7 +66,7 @@ namespace WinGraph
                         // Writes a blank line before the stop row, which separates washes in the
                         // file.
                         stream.WriteLine();
-                        events.Add(new KeyValuePair<DateTime, byte>(logRec.Timestamp, 0xFE));
+                        events.Add(new KeyValuePair<DateTime, byte>(logRec.Timestamp, WHConfig.EVENT_WASH_CIP_OFF));
                         // The stop row carries the conductivity, the wash's peak temperature and
                         // conductivity, then FALSE. The stop record itself is not part of the
                         // peaks.
@@ -138,18 +138,18 @@ namespace WinGraph
                 // On equal timestamps, the tank event is written before the wash marker.
                 if (ei < tank.EventLog.Count && (wi == washLog.Count || (tank.EventLog[ei].Timestamp <= washLog[wi].Key)))
                 {
-                    // Only code 1 with an active alarm, code 3 and code 4 produce rows; any other
-                    // event is consumed without output.
-                    if (tank.EventLog[ei].EventCode == 1 && WHConfig.IsAlarmActive(tank.EventLog[ei].Payload))
+                    // Only an active tankvakt alarm, first milk and power failure produce rows; any
+                    // other event is consumed without output.
+                    if (tank.EventLog[ei].EventCode == WHConfig.EVENT_TANKVAKT_ALARM && WHConfig.IsAlarmActive(tank.EventLog[ei].Payload))
                     {
                         byte alarmCode = WHConfig.Instance.GetTankVaktAlarmCode(WHConfig.GetAlarmCode(tank.EventLog[ei].Payload));
                         WriteEvent(stream, tank.EventLog[ei].Timestamp, "Alarm " + alarmCode.ToString(), "Error");
                     }
-                    else if (tank.EventLog[ei].EventCode == 3)
+                    else if (tank.EventLog[ei].EventCode == WHConfig.EVENT_FIRST_MILK)
                     {
                         WriteEvent(stream, tank.EventLog[ei].Timestamp, "First milk", "TRUE");
                     }
-                    else if (tank.EventLog[ei].EventCode == 4)
+                    else if (tank.EventLog[ei].EventCode == WHConfig.EVENT_POWER_FAILURE)
                     {
                         WriteEvent(stream, tank.EventLog[ei].Timestamp, "Power failure", "TRUE");
                     }
@@ -161,13 +161,13 @@ namespace WinGraph
                     if (ei == tank.EventLog.Count || (tank.EventLog[ei].Timestamp > washLog[wi].Key))
                     {
                         // A marker with any other value is consumed without a row.
-                        if (washLog[wi].Value == 0xFD)
+                        if (washLog[wi].Value == WHConfig.EVENT_WASH_CIP_ON)
                             WriteEvent(stream, washLog[wi].Key, "Wash (CIP)", "TRUE");
-                        else if (washLog[wi].Value == 0xFE)
+                        else if (washLog[wi].Value == WHConfig.EVENT_WASH_CIP_OFF)
                             WriteEvent(stream, washLog[wi].Key, "Wash (CIP)", "FALSE");
-                        else if (washLog[wi].Value == 0xFB)
+                        else if (washLog[wi].Value == WHConfig.EVENT_AGITATION_ON)
                             WriteEvent(stream, washLog[wi].Key, "Agitation", "TRUE");
-                        else if (washLog[wi].Value == 0xFC)
+                        else if (washLog[wi].Value == WHConfig.EVENT_AGITATION_OFF)
                             WriteEvent(stream, washLog[wi].Key, "Agitation", "FALSE");
 
                         wi++;

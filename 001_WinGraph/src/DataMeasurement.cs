@@ -59,11 +59,11 @@ namespace WinGraph
             // Conversion to the configured unit happens once, here, so every stored temperature is
             // already in display units.
             temperature = Settings.Instance.TemperatureUnit.GetValue(temperature);
-            if (state == 1) // stop
+            if (state == WHConfig.STATE_STOP)
             {
                 StopTemp = temperature;
             }
-            else if (state == 0) // cooling
+            else if (state == WHConfig.STATE_COOL)
             {
                 CoolTemp = temperature;
             }
@@ -71,7 +71,7 @@ namespace WinGraph
             {
                 CleanTemp = temperature;
             }
-            else if (state == 10) // empty
+            else if (state == WHConfig.STATE_EMPTY)
             {
                 EmptyTemp = temperature;
             }
@@ -136,12 +136,12 @@ namespace WinGraph
                          powerFailureIntervals.WasPowerOff(lastTimestamp, currentTimestamp))
                     {
                         // Insert measurements that mark the boundaries of power loss, so gap detection works for CSV and XLS
-                        base.Add(new DataMeasurement(lastTimestamp + ONE_MILLISECOND, 255, 0.0, double.NaN));
+                        base.Add(new DataMeasurement(lastTimestamp + ONE_MILLISECOND, WHConfig.STATE_NONE, 0.0, double.NaN));
                         // The two markers sit one millisecond inside the gap, for example
                         // 10:00:00.001 and 10:30:59.999 for readings at 10:00 and 10:31, so they
-                        // keep time order with the real readings. State 255 leaves every
+                        // keep time order with the real readings. STATE_NONE leaves every
                         // temperature NaN, and the volume is NaN.
-                        base.Add(new DataMeasurement(currentTimestamp - ONE_MILLISECOND, 255, 0.0, double.NaN));
+                        base.Add(new DataMeasurement(currentTimestamp - ONE_MILLISECOND, WHConfig.STATE_NONE, 0.0, double.NaN));
                     }
                 }
                 base.Add(measurement);

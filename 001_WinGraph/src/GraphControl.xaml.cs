@@ -200,11 +200,9 @@ namespace WinGraph {
 						// dataAnalyser is set in LoadTank; a current tank is expected to imply a
 						// loaded analyser here.
 						this.details.Alarms = this.dataAnalyser.FindActiveAlarms(this.details.Time);
-						// Relay numbers 2, 6 and 7 select milk valve, cleaning pump and cooling
-						// unit from the logged relay bits.
-						this.details.MilkValve = WHConfig.WasRelayActive(2, point.RelayBits);
-						this.details.CleaningPump = WHConfig.WasRelayActive(6, point.RelayBits);
-						this.details.CoolingUnit = WHConfig.WasRelayActive(7, point.RelayBits);
+						this.details.MilkValve = WHConfig.WasRelayActive(WHConfig.RELAY_VALVE, point.RelayBits);
+						this.details.CleaningPump = WHConfig.WasRelayActive(WHConfig.RELAY_PUMP, point.RelayBits);
+						this.details.CoolingUnit = WHConfig.WasRelayActive(WHConfig.RELAY_COMPRESSOR, point.RelayBits);
 						this.details.State = point.State;
 
 						// Show information

@@ -177,10 +177,10 @@ namespace WinGraph
             {
                 SetFahrenheit();
             }
-            // Zero is taken to mean the port was never set, so it gets 443.
+            // Zero is taken to mean the port was never set, so it gets the default port.
             if (Properties.Settings.Default.TcpPort == 0)
             {
-                Properties.Settings.Default.TcpPort = 443;
+                Properties.Settings.Default.TcpPort = CalraLor.NetworkProtocol.defaultport;
             }
 
             // Write it back to disk, just in case.

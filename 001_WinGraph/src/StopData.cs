@@ -43,23 +43,24 @@ namespace WinGraph
         }
 
         /// <summary>
-        /// Limits are in minutes. Stops from state 0 to cleaning, from cleaning to 0, and from 0 to
-        /// 0 are shown only if they last at least their own limit. Any other transition is always
-        /// shown. Example: coolLimit 30 and a 0-to-0 stop of 45 min is shown.
+        /// Limits are in minutes. Stops from cooling to cleaning, from cleaning to cooling, and from
+        /// cooling to cooling are shown only if they last at least their own limit. Any other
+        /// transition is always shown. Example: coolLimit 30 and a cooling-to-cooling stop of 45 min
+        /// is shown.
         /// </summary>
         public void SetColor(uint coolCleanLimit, uint cleanCoolLimit, uint coolLimit)
         {
-            if (previousState == 0 && WHConfig.IsCleanState(nextState)) 
+            if (previousState == WHConfig.STATE_COOL && WHConfig.IsCleanState(nextState)) 
             {
                 isVisible = Duration.TotalMinutes >= coolCleanLimit;
                 color = "LightCyan";
             }
-            else if (WHConfig.IsCleanState(previousState) && nextState == 0)
+            else if (WHConfig.IsCleanState(previousState) && nextState == WHConfig.STATE_COOL)
             {
                 isVisible = Duration.TotalMinutes >= cleanCoolLimit;
                 color = "LightGreen";
             }
-            else if (previousState == 0 && nextState == 0)
+            else if (previousState == WHConfig.STATE_COOL && nextState == WHConfig.STATE_COOL)
             {
                 isVisible = Duration.TotalMinutes >= coolLimit;
                 color = "LightYellow";

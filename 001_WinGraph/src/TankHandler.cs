@@ -73,7 +73,7 @@ namespace WinGraph
 			DateTime alarmDate = new DateTime();
 			DateTime prevDate = new DateTime();
 			double prevVol = 0;
-			byte prevState = 1;
+			byte prevState = WHConfig.STATE_STOP;
 			
 			using (fileReader)
 			while ((line = fileReader.ReadLine()) != null)
@@ -88,24 +88,24 @@ namespace WinGraph
 				if (items.Length > 8 && (items.Length > 9 || !items[4].StartsWith("E")) && DateTime.TryParseExact(items[0] + items[1], "dd/MM/yyyyHH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out d) && double.TryParse(items[2], NumberStyles.Any, CultureInfo.InvariantCulture, out vol))
 				{
 					//Get state from bottom card
-					byte state = 1;
+					byte state = WHConfig.STATE_STOP;
 					// When column 4 holds an alarm code starting with "E", the following columns
 					// shift right by one, so the state and valve columns move from 8 and 4 to 9
 					// and 5.
 					int idx1 = items[4].StartsWith("E") ? 9 : 8;
 					int idx2 = items[4].StartsWith("E") ? 5 : 4;
 					// Lines whose state column says neither Cooling nor Cleaning are stored as
-					// state 1.
+					// STATE_STOP.
 					if (items[idx1].StartsWith("Cooling"))
-						state = 0;
+						state = WHConfig.STATE_COOL;
 					else if (items[idx1].StartsWith("Cleaning"))
-						state = 2;
+						state = WHConfig.STATE_CLEAN_START;
 					
 					//Add pickup point on first line after cooling
-					if (prevState == 0 && state != 0)
-						tank.DishwashLog.Add(new WinGraphConnection.DishwashLogEntry(prevDate, prevVol, ushort.MinValue, 0, ushort.MinValue, 0, (byte)10));
+					if (prevState == WHConfig.STATE_COOL && state != WHConfig.STATE_COOL)
+						tank.DishwashLog.Add(new WinGraphConnection.DishwashLogEntry(prevDate, prevVol, ushort.MinValue, 0, ushort.MinValue, 0, WHConfig.STATE_EMPTY));
 					
-					// The previous row is remembered so that a pickup point with state 10 can be
+					// The previous row is remembered so that a pickup point with STATE_EMPTY can be
 					// placed at the last cooling sample rather than at the first sample after it.
 					prevState = state;
 					prevDate = d;
@@ -130,7 +130,7 @@ namespace WinGraph
 							// Closes the previous alarm at the last time it was seen, so only one
 							// alarm appears open at a time. For example, E3 followed by E5 writes
 							// E3 cleared, then E5 active.
-							tank.EventLog.Add(new WinGraphConnection.EventLogEntry(alarmDate, 0x00, (byte)( 0X7F & alarmCode)));
+							tank.EventLog.Add(new WinGraphConnection.EventLogEntry(alarmDate, WHConfig.EVENT_ALARM, (byte)( 0X7F & alarmCode)));
 						}
 						// If the text after "E" is not a byte, no new event is written and no
 						// alarm is left open.
@@ -139,7 +139,7 @@ namespace WinGraph
 							lastAlarm = items[4];
 							// Bit 7 of the payload marks the alarm as active, matching
 							// WHConfig.IsAlarmActive. Clear events keep only the low 7 bits.
-							tank.EventLog.Add(new WinGraphConnection.EventLogEntry(d, 0x00, (byte)(0x80 | alarmCode)));
+							tank.EventLog.Add(new WinGraphConnection.EventLogEntry(d, WHConfig.EVENT_ALARM, (byte)(0x80 | alarmCode)));
 							alarmDate = d;
 						}
 						else
@@ -150,7 +150,7 @@ namespace WinGraph
 					}
 					else if (!items[4].StartsWith("E") && alarmCode != INVALID_CODE) //Alarm has been cleared
 					{
-						tank.EventLog.Add(new WinGraphConnection.EventLogEntry(alarmDate, 0x00, (byte)( 0X7F & alarmCode)));
+						tank.EventLog.Add(new WinGraphConnection.EventLogEntry(alarmDate, WHConfig.EVENT_ALARM, (byte)( 0X7F & alarmCode)));
 						//Reset alarms
 						alarmCode = INVALID_CODE;
 						lastAlarm = "";
@@ -190,7 +190,7 @@ namespace WinGraph
 			for (int i = 0; i < tank.EventLog.Count; ++i)
 			{
 				
-				if (tank.EventLog[i].EventCode == 0x04)
+				if (tank.EventLog[i].EventCode == WHConfig.EVENT_POWER_FAILURE)
 				{
 					// this is a power failure
 					alarmPowerFailures += 1;
@@ -207,11 +207,11 @@ namespace WinGraph
 					DateTime endTime = new DateTime();
 					bool foundEndTime = false;
 					// Searches forward for the clear event of the same alarm code. Repeated active
-					// events in between get EventCode 0xff, so the outer loop does not count them
+					// events in between get EVENT_NONE, so the outer loop does not count them
 					// again.
 					for (int j = i+1; j < tank.EventLog.Count; ++j)
 					{
-						if (tank.EventLog[i].EventCode == 0x04)
+						if (tank.EventLog[i].EventCode == WHConfig.EVENT_POWER_FAILURE)
 						{
 							// this is a power failure
 							alarmPowerFailures += 1;
@@ -223,7 +223,7 @@ namespace WinGraph
 						else if (WHConfig.IsAlarmActive(tank.EventLog[j].Payload))
 						{
 							// mark active alarm as null
-							tank.EventLog[j].EventCode = 0xff;
+							tank.EventLog[j].EventCode = WHConfig.EVENT_NONE;
 						}
 						else
 						{
@@ -279,7 +279,7 @@ namespace WinGraph
 			PowerFailureIntervals pfi = new PowerFailureIntervals(tank);
 			
 			DateTime lastPickupPoint = new DateTime(0);
-			byte pState = (byte)255;
+			byte pState = WHConfig.STATE_NONE;
 			byte cleanType = 0;
 			bool USTProcedure = false;
 			
@@ -399,16 +399,16 @@ namespace WinGraph
 			}
 			
 			// If the log ends while stopped, the open stop record is closed at the final timestamp
-			// with next state 255.
+			// with next state STATE_NONE.
 			if (pState == WHConfig.STATE_STOP)
 			{
-				od.LastData(tank.DishwashLog[tank.DishwashLog.Count - 1].Timestamp, (byte)255);
+				od.LastData(tank.DishwashLog[tank.DishwashLog.Count - 1].Timestamp, WHConfig.STATE_NONE);
 			}
 		}
 		
 		/// <summary>
 		/// Runs the alarm analysis before the dishwash analysis, because the alarm pass changes
-		/// repeated active events to 0xff in the loaded tank. Subscribers are notified only after
+		/// repeated active events to EVENT_NONE in the loaded tank. Subscribers are notified only after
 		/// currentTank is set.
 		/// </summary>
 		public bool LoadTank(string fileName, ObservableCollection<AlarmData> alarmData, 
@@ -448,7 +448,7 @@ namespace WinGraph
 			{
 				// An odd count means a power-failure run is currently open.
 				bool isPowerFailure = (intervals.Count & 0x01) == 0x01;
-				bool shouldBePowerFailure = tank.EventLog[i].EventCode == 0x04;
+				bool shouldBePowerFailure = tank.EventLog[i].EventCode == WHConfig.EVENT_POWER_FAILURE;
 				
 				if (shouldBePowerFailure != isPowerFailure) // mismatch
 				{

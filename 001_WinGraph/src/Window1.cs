@@ -267,14 +267,14 @@ namespace WinGraph
         }
 
         /// <summary>
-        /// Only request 129 is expected here, and it reports the syslog fetch error. Any other
+        /// Only REQUEST_LOGS is expected here, and it reports the syslog fetch error. Any other
         /// request shows a generic message. The result is always true.
         /// </summary>
         bool ResultHandler(NetworkResult result)
         {
             switch (result.request)
             {
-                case 129:
+                case NetworkRequest.REQUEST_LOGS:
                     if(result.error)
                         ErrorBox.Show(Properties.Resources.eFetchSyslog);
                     break;

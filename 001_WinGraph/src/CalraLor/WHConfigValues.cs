@@ -133,14 +133,14 @@ namespace CalraLor
 		}
 		
 		/// <summary>
-		/// Applies diff operations in order: -1 removes the value, and any other op is the index to
-		/// insert at. Later indexes therefore refer to the list as changed by the earlier
+		/// Applies diff operations in order: REMOVE_VALUE removes the value, and any other op is the
+		/// index to insert at. Later indexes therefore refer to the list as changed by the earlier
 		/// operations.
 		/// </summary>
 		public void diffValues(WHConfigDiff diff)
 		{
 			for (int i = 0; i < diff.size(); ++i)
-				if (diff.getOp(i) == -1)
+				if (diff.getOp(i) == WHConfigDiff.REMOVE_VALUE)
 					values.Remove(diff.getValue(i));
 				else
 					values.Insert(diff.getOp(i), diff.getValue(i));	

@@ -312,7 +312,7 @@ namespace WinGraphConnection
                     Protocol.Read(worker, ifc, data);
                     timeCounter = 0;
                 }
-                else if (data.CurrentRequest < 0xF0 && data.WaitForRead == false)
+                else if (data.CurrentRequest < NetworkRequest.REQUEST_ACTIONS && data.WaitForRead == false)
                 {
                     switch (data.CurrentRequest)
                     {
