@@ -186,7 +186,7 @@ namespace WinGraph
                 TimeSpan blockSpan = new TimeSpan(unitControl.BlockSize, 0, 0);
 
                 DateTime unitFrom = unitCollection[0].From;
-                DateTime blockFrom = new DateTime(unitFrom.Year, unitCollection[0].From.Month, unitCollection[0].From.Day, unitControl.refInput.Value.Hours, unitControl.refInput.Value.Minutes, 0);
+                DateTime blockFrom = new DateTime(unitFrom.Year, unitFrom.Month, unitFrom.Day, unitControl.refInput.Value.Hours, unitControl.refInput.Value.Minutes, 0);
                 while (blockFrom > unitFrom)
                     blockFrom -= blockSpan;
 
@@ -245,12 +245,10 @@ namespace WinGraph
                 unitFilterResult.Value = dataList.Count + "/" + filterUnitCounter;
 
                 // Newest block first.
-                ObservableCollection<UnitData> uCollection = new ObservableCollection<UnitData>(
+                return new ObservableCollection<UnitData>(
                     (from result_item in result
                      orderby result_item.From
                      select result_item).Reverse());
-
-                return uCollection;
             }
         }
 

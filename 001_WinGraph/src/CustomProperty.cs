@@ -77,13 +77,13 @@ namespace WinGraph
                     // Seconds are turned into a time of day, so values of 86400 or more wrap past
                     // midnight and only the remainder is shown; 3725 displays as "01:02:05".
                     TimeSpan span = TimeSpan.FromSeconds(Convert.ToDouble(objValue));
-                    return ((new DateTime(span.Ticks))).ToString("HH:mm:ss");
+                    return new DateTime(span.Ticks).ToString("HH:mm:ss");
                 }
                 else if (Unit.Equals(Resources.utMinutes))
                 {
                     // Minutes are shown the same way; 90 displays as "01:30".
                     TimeSpan span = TimeSpan.FromMinutes(Convert.ToDouble(objValue));
-                    return ((new DateTime(span.Ticks)).ToString("HH:mm"));
+                    return new DateTime(span.Ticks).ToString("HH:mm");
                 }
 
                 else if (Unit.Equals(Resources.utIp))
@@ -125,7 +125,7 @@ namespace WinGraph
                     TimeSpan span = TimeSpan.Parse(Convert.ToString(value));
                     // Only the days component of the parsed span is stored, and any hours within
                     // it are dropped.
-                    intValue = Convert.ToInt32(span.Days);
+                    intValue = span.Days;
                 }
 
                 else if (Unit.Equals(Resources.utIp))

@@ -27,8 +27,7 @@ namespace WinGraph
             // The value is read as whole minutes; the cast drops any fraction, so 90.7 becomes 1
             // hour 30 minutes before formatting.
             TimeSpan ts = new TimeSpan(0, (int)value, 0);
-            string text = (string)c.Convert(ts, null, null, null);
-            return text;
+            return (string)c.Convert(ts, null, null, null);
         }
 
         public string GetRealValueWithUnit(double value)

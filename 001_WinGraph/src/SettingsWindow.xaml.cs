@@ -249,8 +249,7 @@ namespace WinGraph
                     name = WHConfig.Instance.GetString(raw.ConfigText + "_desc_title");
                 }
 
-                int tmpi;
-                if (int.TryParse(raw.ConfigText.Substring(0, 2), out tmpi))
+                if (int.TryParse(raw.ConfigText.Substring(0, 2), out _))
                 {
                     category = raw.ConfigText.Substring(0, 2);
                 }
@@ -376,7 +375,7 @@ namespace WinGraph
                 // order as configValues.
                 if (o.GetType().IsEnum)
                 {
-                    n = Convert.ToInt32((int)p.Value);
+                    n = (int)p.Value;
                 }
                 else
                 {
@@ -426,8 +425,7 @@ namespace WinGraph
                             // names and non-integer values are skipped.
                             for (int i = 0; i < properties.Count; i++)
                             {
-                                string test = currentConfig.GetConfigString((byte)i);
-                                if (varname == test)
+                                if (varname == currentConfig.GetConfigString((byte)i))
                                 {
                                     properties[i].Value = attrValue;
                                     break;

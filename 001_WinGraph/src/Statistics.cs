@@ -92,21 +92,21 @@ namespace WinGraph
 
                     // Strict comparison keeps the earliest time stamp when the extreme value
                     // repeats.
-                    if ((dataList[i].Value) > maxValue)
+                    if (dataList[i].Value > maxValue)
                     {
-                        maxValue = (dataList[i].Value);
+                        maxValue = dataList[i].Value;
                         max = (string)dateConverter.Convert(dataList[i].Key, null, null, null) + " " + unit.GetValueWithUnit(maxValue);
                     }
 
-                    if ((dataList[i].Value) < minValue)
+                    if (dataList[i].Value < minValue)
                     {
-                        minValue = (dataList[i].Value);
+                        minValue = dataList[i].Value;
                         min = (string)dateConverter.Convert(dataList[i].Key, null, null, null) + " " + unit.GetValueWithUnit(minValue);
                     }
 
                     // Sum and deviation use display-unit values from GetValue, while min and max
                     // compare stored values.
-                    sumValue += (unit.GetValue((dataList[i].Value)));
+                    sumValue += unit.GetValue(dataList[i].Value);
                     points++;
                 }
 
@@ -123,11 +123,11 @@ namespace WinGraph
                 {
                     if (ignoreNaN && double.IsNaN(dataList[i].Value))
                         continue;
-                    sumValue += Math.Pow((unit.GetValue((dataList[i].Value)) - avgValue), 2);
+                    sumValue += Math.Pow(unit.GetValue(dataList[i].Value) - avgValue, 2);
                 }
                 // Divides by the point count, not count minus one. Values 1 and 3 give average 2
                 // and deviation 1.
-                dev = unit.GetRealValueWithUnit(Math.Sqrt(sumValue / (double)points));
+                dev = unit.GetRealValueWithUnit(Math.Sqrt(sumValue / points));
             }
 
             // All five are written together, so stale texts from an earlier series never remain.

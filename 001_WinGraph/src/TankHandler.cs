@@ -18,7 +18,7 @@ namespace WinGraph
 		private static readonly TankHandler instance = new TankHandler();
 		
 		private List<OnTankChange> subscriberList;
-		public const byte INVALID_CODE = (byte) 255;
+		public const byte INVALID_CODE = 255;
 
 		WinGraphConnection.Tank currentTank;
 		
@@ -118,7 +118,7 @@ namespace WinGraph
 					if (items[idx2] == "1")
 						bits = (ushort)(bits | 128);
 					
-					tank.DishwashLog.Add(new WinGraphConnection.DishwashLogEntry(d, vol, ushort.MinValue, 0, ushort.MinValue, (uint)bits, state));
+					tank.DishwashLog.Add(new WinGraphConnection.DishwashLogEntry(d, vol, ushort.MinValue, 0, ushort.MinValue, bits, state));
 					isValid = true;
 					
 					//Alarm stuff
@@ -376,13 +376,13 @@ namespace WinGraph
 							}
 						}
 						
-						cld.DetergentAcid = cld.DetergentAcid || WHConfig.WasRelayActive((byte)(WHConfig.RELAY_DET_ACID), tank.DishwashLog[i].RelayBits);
-						cld.DetergentAlkaline = cld.DetergentAlkaline || WHConfig.WasRelayActive((byte)(WHConfig.RELAY_DET_ALK), tank.DishwashLog[i].RelayBits);
+						cld.DetergentAcid = cld.DetergentAcid || WHConfig.WasRelayActive(WHConfig.RELAY_DET_ACID, tank.DishwashLog[i].RelayBits);
+						cld.DetergentAlkaline = cld.DetergentAlkaline || WHConfig.WasRelayActive(WHConfig.RELAY_DET_ALK, tank.DishwashLog[i].RelayBits);
 						
 						cld.AddData(tank.DishwashLog[i].Timestamp, tank.DishwashLog[i].Temperature);
 					}
 					
-					if (WHConfig.WasRelayActive((byte)(WHConfig.RELAY_COMPRESSOR), tank.DishwashLog[i].RelayBits)) // Did the compresorr run?
+					if (WHConfig.WasRelayActive(WHConfig.RELAY_COMPRESSOR, tank.DishwashLog[i].RelayBits)) // Did the compresorr run?
 					{
 						if (i + 1 < tank.DishwashLog.Count)
 						{

@@ -232,7 +232,7 @@ namespace WinGraph
 		public static bool WasRelayActive(byte relay, uint relayBits)
 		{
 			// Tests bit number relay. For example, with relay 7 and bits 0x80 the result is true.
-			return ((((relayBits) >> (relay)) & 0x00000001) > 0);
+			return ((relayBits >> relay) & 1) > 0;
 		}
 		
 		public static bool IsAlarm(byte eventCode)

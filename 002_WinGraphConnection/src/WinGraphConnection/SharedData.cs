@@ -144,14 +144,10 @@ public Tank CurrentTank
         {
             get
             {
-                Byte l;
-
                 lock (this)
                 {
-                    l = logCount;
+                    return logCount;
                 }
-
-                return l;
             }
             set
             {
@@ -166,13 +162,10 @@ public Tank CurrentTank
         {
             get
             {
-                UInt32 f;
-
                 lock (this)
                 {
-                    f = features;
+                    return features;
                 }
-                return f;
             }
             set
             {
@@ -186,13 +179,10 @@ public Tank CurrentTank
         {
             get
             {
-                Byte f;
-
                 lock (this)
                 {
-                    f = feature;
+                    return feature;
                 }
-                return f;
             }
             set
             {
