@@ -7,12 +7,12 @@ namespace WinGraph
 {
     public partial class AnalyseCooling : UserControl
     {
+        private bool showHigh;
+
         /// <summary>
         /// Set by the owner; called with a row's From and To when that row is double-clicked so the
         /// chart moves to that period.
         /// </summary>
-        private bool showHigh;
-
         public DateSetter.RequestDate RequestDateHandler { get; set; }
 
         public bool ShowHigh

@@ -183,9 +183,9 @@ namespace WinGraph
             string versionString = TankConnection.Instance.GetVersion();
             // Only this version prefix changes the list; any other string, including the empty one
             // given when offline, keeps the nominal list.
-            bool is103 = versionString.StartsWith("ValsavikVS version 1.0.2");
+            bool is102 = versionString.StartsWith("ValsavikVS version 1.0.2");
 
-            if (is103) 
+            if (is102) 
             {
                 res.diffValues(WHConfigDiff.diff103to102);
             }

@@ -36,7 +36,7 @@ namespace WinGraph
         /// <summary>
         /// Progress window.
         /// </summary>
-        private NetworkProgress p;
+        private NetworkProgress progressWindow;
 
         public delegate bool ResultHanlder(WinGraphConnection.NetworkResult result);
         /// <summary>
@@ -92,10 +92,10 @@ namespace WinGraph
                 // Closing with nothing open still notifies subscribers of the disconnected state.
                 connection = null;
             }
-            if (p != null)
+            if (progressWindow != null)
             {
-                p.Close();
-                p = null;
+                progressWindow.Close();
+                progressWindow = null;
             }
             resultHandler = null;
             ChangeStatus(false);
@@ -221,7 +221,7 @@ namespace WinGraph
         private void network_ProgressChanged(object sender, ProgressChangedEventArgs eventArgs)
         {
             // If the progress bar have been closed, abort connection.
-            if (p == null)
+            if (progressWindow == null)
             {
                 // A null progress window means it was closed, so the worker is asked to stop.
                 BackgroundWorker worker = sender as BackgroundWorker;
@@ -231,7 +231,7 @@ namespace WinGraph
 
             if (eventArgs.UserState != null && eventArgs.UserState.GetType() == typeof(string))
             {
-                p.AddEvent((string)eventArgs.UserState);
+                progressWindow.AddEvent((string)eventArgs.UserState);
             } else {
                 if (eventArgs.UserState != null && eventArgs.UserState.GetType() == typeof(WinGraphConnection.NetworkResult))
                 {
@@ -264,14 +264,14 @@ namespace WinGraph
                             // connection for the next command.
                             resultHandler = null;
 
-                            if (p != null)
+                            if (progressWindow != null)
                             {
-                                p.Close();
+                                progressWindow.Close();
                             }
                         }
                     }
-                } else if (p != null) {
-                    p.SetProgress(eventArgs.ProgressPercentage);
+                } else if (progressWindow != null) {
+                    progressWindow.SetProgress(eventArgs.ProgressPercentage);
                 }
             }
         }
@@ -315,10 +315,10 @@ namespace WinGraph
             }
             else
             {
-                p = new NetworkProgress();
-                p.Owner = Application.Current.MainWindow;
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = Application.Current.MainWindow;
                 // ShowDialog blocks while progress events drive the connect sequence.
-                p.ShowDialog();
+                progressWindow.ShowDialog();
             }
         }
 
@@ -354,9 +354,9 @@ namespace WinGraph
                 
                 connection.Download(filename);
 
-                p = new NetworkProgress();
-                p.Owner = System.Windows.Application.Current.MainWindow;
-                p.ShowDialog();
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = System.Windows.Application.Current.MainWindow;
+                progressWindow.ShowDialog();
             }
         }
 
@@ -370,9 +370,9 @@ namespace WinGraph
             {
                 resultHandler = cb;
                 connection.SetParameters(ref parameters);
-                p = new NetworkProgress();
-                p.Owner = System.Windows.Application.Current.MainWindow;
-                p.ShowDialog();
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = System.Windows.Application.Current.MainWindow;
+                progressWindow.ShowDialog();
             }
         }
 
@@ -382,9 +382,9 @@ namespace WinGraph
             {
                 resultHandler = cb;
                 connection.RequestFeatureLock(feature, code);
-                p = new NetworkProgress();
-                p.Owner = System.Windows.Application.Current.MainWindow;
-                p.ShowDialog();
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = System.Windows.Application.Current.MainWindow;
+                progressWindow.ShowDialog();
             }
         }
 
@@ -394,9 +394,9 @@ namespace WinGraph
             {
                 resultHandler = cb;
                 connection.RequestFeatureUnlock(feature, code);
-                p = new NetworkProgress();
-                p.Owner = System.Windows.Application.Current.MainWindow;
-                p.ShowDialog();
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = System.Windows.Application.Current.MainWindow;
+                progressWindow.ShowDialog();
             }
         }
 
@@ -412,15 +412,15 @@ namespace WinGraph
             // Weeks are converted to days, e.g. 4 gives 28.
             this.days = weeks * 7;
             WinGraphConnection.TankInfo info = connection.GetTankInfo();
-            if (TankDialog.GetSaveFileName(out filename, info.serialNumber, p))
+            if (TankDialog.GetSaveFileName(out filename, info.serialNumber, progressWindow))
             {
                 // This reuses ConnectResultHandler, whose tank-log case fetches the second log.
                 resultHandler = ConnectResultHandler;
                 connection.RequestTankLog(days, Filename,1);
 
-                p = new NetworkProgress();
-                p.Owner = System.Windows.Application.Current.MainWindow;
-                p.ShowDialog();
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = System.Windows.Application.Current.MainWindow;
+                progressWindow.ShowDialog();
             }
         }
 
@@ -434,9 +434,9 @@ namespace WinGraph
             {
                 resultHandler = cb;
                 connection.RequestSyslog(timeLimitInDays, filename, logNumber);
-                p = new NetworkProgress();
-                p.Owner = System.Windows.Application.Current.MainWindow;
-                p.ShowDialog();
+                progressWindow = new NetworkProgress();
+                progressWindow.Owner = System.Windows.Application.Current.MainWindow;
+                progressWindow.ShowDialog();
             }
         }
 

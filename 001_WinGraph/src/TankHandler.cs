@@ -262,14 +262,14 @@ namespace WinGraph
 		private void DoDishwashLogAnalyse(WinGraphConnection.Tank tank, 
 		                                  ObservableCollection<PickupData> pickupData, ObservableCollection<CoolingData> coolingData,
 		                                  ObservableCollection<CleaningData> cleaningData, ObservableCollection<UnitData> unitData, ObservableCollection<StopData> stopData, 
-		                                  MeasurementCollection aMC, ref double maxTemp, ref double maxVolume)
+		                                  MeasurementCollection dMC, ref double maxTemp, ref double maxVolume)
 		{
 			pickupData.Clear();
 			coolingData.Clear();
 			cleaningData.Clear();
 			unitData.Clear();
 			stopData.Clear();
-			aMC.Clear();
+			dMC.Clear();
 			
 			PickupData pu = null;
 			CoolingData cd = null;
@@ -293,10 +293,10 @@ namespace WinGraph
 				// At each state change after the first, adds a closing point with the previous
 				// state and then a NaN-temperature point, so the temperature trace breaks where
 				// the state changes.
-				if (aMC.Count > 0)
+				if (dMC.Count > 0)
 				{
-					aMC.Add(new DataMeasurement(tank.DishwashLog[i].Timestamp, pState, tank.DishwashLog[i].Temperature, tank.DishwashLog[i].Volume), pfi);
-					aMC.Add(new DataMeasurement(tank.DishwashLog[i].Timestamp, pState, double.NaN, tank.DishwashLog[i].Volume), pfi);
+					dMC.Add(new DataMeasurement(tank.DishwashLog[i].Timestamp, pState, tank.DishwashLog[i].Temperature, tank.DishwashLog[i].Volume), pfi);
+					dMC.Add(new DataMeasurement(tank.DishwashLog[i].Timestamp, pState, double.NaN, tank.DishwashLog[i].Volume), pfi);
 				}
 				
 				if (state == WHConfig.STATE_STOP) //STOP
@@ -392,7 +392,7 @@ namespace WinGraph
 						}
 					}
 					
-					aMC.Add(new DataMeasurement(tank.DishwashLog[i].Timestamp, state, tank.DishwashLog[i].Temperature, tank.DishwashLog[i].Volume), pfi);
+					dMC.Add(new DataMeasurement(tank.DishwashLog[i].Timestamp, state, tank.DishwashLog[i].Temperature, tank.DishwashLog[i].Volume), pfi);
 					
 					++i;
 				}

@@ -87,15 +87,15 @@ namespace WinGraph
             // missing, one warning is shown and loading continues.
             string resourcesFolder = System.Windows.Forms.Application.StartupPath + @"\Resources\";
 
-            bool letEn = false;
-            bool letSv = false;
+            bool enExists = false;
+            bool svExists = false;
 
             enLangFile = new System.IO.FileInfo(resourcesFolder + @"en.config");
-            letEn = enLangFile.Exists;
+            enExists = enLangFile.Exists;
             svLangFile = new System.IO.FileInfo(resourcesFolder + @"sv.config");
-            letSv = svLangFile.Exists;
+            svExists = svLangFile.Exists;
 
-            if (letEn == false || letSv == false)
+            if (enExists == false || svExists == false)
             {
                 System.Windows.Forms.MessageBox.Show(Properties.Resources.etLanguageFilesNotFound,
                                                      Properties.Resources.etLanguageFilesNotFound_title,
